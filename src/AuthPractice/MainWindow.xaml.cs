@@ -249,9 +249,9 @@ namespace AuthPractice
                             status = 0;
                             if (resultList.Count > 0)
                             {
-                                // Holds the smallest TIMESPAN (shown as fastest). Starting at 100
-                                // means only entries of 100 s or less can replace it.
-                                double maxspeed = 100;
+                                // Holds the smallest TIMESPAN (shown as fastest). Starting at
+                                // double.MaxValue lets any entry replace it.
+                                double maxspeed = double.MaxValue;
                                 // Holds the largest TIMESPAN (shown as slowest), starting from 0.
                                 double minspeed = 0;
                                 double allspeed = 0;
