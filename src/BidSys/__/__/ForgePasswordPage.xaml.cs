@@ -90,7 +90,7 @@ namespace BidSys.界面.登陆
         /// <summary>
         /// Returns the body, or "" after showing a network-error box.
         /// </summary>
-        private string HttpPostRequest(string url)
+        internal static string HttpPostRequest(string url)
         {
             string responseResult = "";
             HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
