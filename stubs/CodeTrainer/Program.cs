@@ -72,9 +72,8 @@ namespace CodeTrainer
                 });
             }
             else if (request.HttpMethod == "GET" && path.StartsWith("/authimg/") && path.EndsWith(".png")
-                && images.ContainsKey(path.Substring(9, path.Length - 13)))
+                && images.TryGetValue(path.Substring(9, path.Length - 13), out byte[] png))
             {
-                byte[] png = images[path.Substring(9, path.Length - 13)];
                 response.ContentType = "image/png";
                 response.OutputStream.Write(png, 0, png.Length);
             }
