@@ -336,7 +336,7 @@ namespace AuthPractice
 
         /// <summary>
         /// Asks the server for one random code. The result is applied only when status is "1"; any
-        /// other status, or a failed request, keeps the previous code.
+        /// other status, an answer that is not JSON, or a failed request, keeps the previous code.
         /// </summary>
         public void GetRandomAuthCode()
         {
@@ -355,8 +355,16 @@ namespace AuthPractice
                 return;
             }
             
-            JObject o = JObject.Parse(output);
-            if (o["status"].ToString() == "1")
+            JObject o;
+            try
+            {
+                o = JObject.Parse(output);
+            }
+            catch (JsonReaderException)
+            {
+                return;
+            }
+            if (o["status"]?.ToString() == "1")
             {
                 string auth_url = o["result"]["url"].ToString();
                 string auth_code = o["result"]["result"].ToString();

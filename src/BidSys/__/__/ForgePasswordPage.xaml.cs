@@ -62,8 +62,17 @@ namespace BidSys.界面.登陆
             {
                 return;
             }
-            JObject o = JObject.Parse(output);
-            if (o["status"].ToString() == "1")
+            JObject o;
+            try
+            {
+                o = JObject.Parse(output);
+            }
+            catch (JsonReaderException)
+            {
+                System.Windows.MessageBox.Show("请关闭360和windows防火墙,并检查您的网络！", "网络故障");
+                return;
+            }
+            if (o["status"]?.ToString() == "1")
             {
                 string resetPath = o["result"]["url"].ToString();
 
@@ -76,7 +85,7 @@ namespace BidSys.界面.登陆
                     System.Diagnostics.Process.Start(resetUri.AbsoluteUri);
                 }
             }
-            else if (o["status"].ToString() == "0")
+            else if (o["status"]?.ToString() == "0")
             {
 
                 System.Windows.MessageBox.Show("您输入的邮箱号不正确！", "警告");

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace BidSys.界面.登陆
@@ -42,8 +43,17 @@ namespace BidSys.界面.登陆
             {
                 return;
             }
-            JObject o = JObject.Parse(output);
-            string status = o["status"].ToString();
+            JObject o;
+            try
+            {
+                o = JObject.Parse(output);
+            }
+            catch (JsonReaderException)
+            {
+                System.Windows.MessageBox.Show("请关闭360和windows防火墙,并检查您的网络！", "网络故障");
+                return;
+            }
+            string status = o["status"]?.ToString();
             if (status == "2")
             {
                 _parentWindow.gotoBidCodePage();
