@@ -245,8 +245,10 @@ namespace AuthPractice
                         //测试结束，显示报表
                         else if (status == 1)
                         {
-                            // Clearing status makes the Enter loop leave on its next check.
+                            // Clearing status makes the Enter loop leave on its next check. The
+                            // join waits for an entry it is still adding, before the list is read.
                             status = 0;
+                            thread_listenEnter.Join();
                             if (resultList.Count > 0)
                             {
                                 // Holds the smallest TIMESPAN (shown as fastest). Starting at
