@@ -82,7 +82,6 @@ namespace AuthPractice
             // Ticks every 500 ms on a thread-pool thread and cycles the three-dot "running" label.
             animateTimer = new System.Timers.Timer(500.0);
             animateTimer.Elapsed += new ElapsedEventHandler(OnTimedAnimation);
-            animateTimer.Interval = 500.0;
             animateTimer.AutoReset = true;
             animateTimer.Enabled = true;
 
@@ -162,7 +161,7 @@ namespace AuthPractice
                             {
                                 INDEX = resultList.Count + 1,
                                 SUCCESS = (authInfo.Code_current == code_user),
-                                TIMESPAN = (double)(timespan / 1000.0),
+                                TIMESPAN = timespan / 1000.0,
                                 CODE = authInfo.Code_current,
                                 CODE_USER = code_user,
                                 CODE_URL = authInfo.Url_current
@@ -171,7 +170,7 @@ namespace AuthPractice
 
                             resultList.Add(item);
                             tb_auth.Clear();
-                            startTime = System.DateTime.Now;
+                            startTime = DateTime.Now;
                         }));
                         keyDown = false;
                         // Runs on this thread, so the HTTP wait delays the next poll but not the
@@ -316,7 +315,7 @@ namespace AuthPractice
                 time_count += item.TIMESPAN;
             }
             error_coef = (double)error_number / resultList.Count;
-            time_coef = (double)time_count / resultList.Count;
+            time_coef = time_count / resultList.Count;
             score = 100- 100 * error_coef + (3-time_coef)*25;
 
             int s = 0;
@@ -331,7 +330,7 @@ namespace AuthPractice
             else
             {
                 // Truncates, so 55.9 becomes 55.
-                s = (int)(score);
+                s = (int)score;
             }
             return s;
         }
@@ -343,11 +342,8 @@ namespace AuthPractice
         public void GetRandomAuthCode()
         {
             string url = "http://www.codetrainer.example/service/getAuthCode?type=random&tmp=";
-            DateTime now = DateTime.Now;
-            now = now.ToUniversalTime();
             // The current UTC time makes each request URL differ between calls.
-            string tmp = now.ToString();
-            url += tmp;
+            url += DateTime.Now.ToUniversalTime().ToString();
 
             string output = HttpGETRequest(url);
             // An empty string means the request failed and the user has already been shown a
@@ -498,8 +494,7 @@ namespace AuthPractice
             }
             else
             {
-                var bi = new BitmapImage(new Uri(url));
-                return bi;
+                return new BitmapImage(new Uri(url));
             }
         }
 
